@@ -1,0 +1,87 @@
+using ProcessSimulationInterfaces;
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.IO;
+
+namespace ProcessCommunication
+{
+    public class SocketCommunicator
+    {
+        private IMotorProcessSystem processSystem;
+        private IPAddress ip = IPAddress.Any;
+        private string socketIP;
+        private int port;
+        private volatile bool stop = false;
+        private Thread socketThread;
+
+        public SocketCommunicator(IMotorProcessSystem processSystem, string socketIP, int port)
+        {
+            this.processSystem = processSystem;
+            if (socketIP != null && socketIP.Length > 0) ip = IPAddress.Parse(socketIP);
+            this.port = port;
+        }
+
+        public void StartSocketServiceHandler()
+        {
+            if (socketThread == null)
+            {
+                socketThread = new Thread(new ThreadStart(SocketServicesHandler));
+                socketThread.IsBackground = true;
+                socketThread.Start();
+            }
+        }
+
+        private void SocketServicesHandler()
+        {
+            TcpListener tcpListener = new TcpListener(ip, port);
+            tcpListener.Start();
+            while (!stop)
+            {
+                try
+                {
+                    Socket socket = tcpListener.AcceptSocket();
+                    NetworkStream networkStream = new NetworkStream(socket);
+                    StreamWriter streamWriter = new StreamWriter(networkStream);
+                    StreamReader streamReader = new StreamReader(networkStream);
+                    string command;
+                    do
+                    {
+                        string commandLine = streamReader.ReadLine().Trim().ToLower();
+                        string[] splittedCommand = commandLine.Split(' ');
+                        command = splittedCommand[0];
+                        switch (command)
+                        {
+                            case "setinput":
+                                string setValueString = splittedCommand[1];
+                                int setValue = Int32.Parse(setValueString);
+                                processSystem.SetNewProcessInput(setValue);
+                                streamWriter.WriteLine("ok " + setValue);
+                                streamWriter.Flush();
+                                break;
+                            case "getinput":
+                                int getValue = processSystem.GetProcessInput();
+                                streamWriter.WriteLine($"{getValue}");
+                                streamWriter.Flush();
+                                break;
+                            case "exit":
+                                break;
+                            default:
+                                streamWriter.WriteLine("unknown");
+                                streamWriter.Flush();
+                                break;
+                        }
+                    } while (command != "exit");
+                    streamWriter.Close();
+                    streamReader.Close();
+                    networkStream.Close();
+                    socket.Close();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+    }
+}
