@@ -1,0 +1,4 @@
+namespace ProcessSimulationInterfaces
+{
+    public delegate void ProcessStateChangeEventType(IMotorProcessSystem motorProcessSystem);
+}

@@ -1,0 +1,59 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ProcessCommunication;
+using ProcessSimulationSystem;
+using Xunit;
+
+namespace ProcessSimulation.Tests
+{
+    public class SocketCommunicatorTests
+    {
+        [Fact]
+        public void CommandsReachTheProcessSystemAndExitLetsTheNextClientIn()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            MotorProcessSystem system = new MotorProcessSystem();
+            new SocketCommunicator(system, "127.0.0.1", port).StartSocketServiceHandler();
+
+            using (TcpClient client = Connect(port))
+            {
+                StreamReader reader = new StreamReader(client.GetStream());
+                StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+                writer.WriteLine("SetInput 42");
+                Assert.Equal("ok 42", reader.ReadLine());
+                Assert.Equal(42, system.GetProcessInput());
+                system.SetNewProcessInput(-7);
+                writer.WriteLine("getinput");
+                Assert.Equal("-7", reader.ReadLine());
+                writer.WriteLine("speed");
+                Assert.Equal("unknown", reader.ReadLine());
+                writer.WriteLine("exit");
+                Assert.Null(reader.ReadLine());
+            }
+
+            using (TcpClient client = Connect(port))
+            {
+                StreamReader reader = new StreamReader(client.GetStream());
+                StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+                writer.WriteLine("getinput");
+                Assert.Equal("-7", reader.ReadLine());
+            }
+        }
+
+        private static TcpClient Connect(int port)
+        {
+            TcpClient client = null;
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                try { client = new TcpClient("127.0.0.1", port); return true; }
+                catch (SocketException) { return false; }
+            }, 10000));
+            return client;
+        }
+    }
+}
