@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Net;
+using System.Text.Json;
 using ProcessSimulationInterfaces;
 
 namespace ProcessCommunication
@@ -36,6 +37,15 @@ namespace ProcessCommunication
                 try
                 {
                     webClient.Headers["Content-Type"] = "application/json";
+                    string state = JsonSerializer.Serialize(new
+                    {
+                        systemId = processSystem.SystemId,
+                        input = processSystem.GetProcessInput(),
+                        speed = processSystem.GetProcessSpeed(),
+                        position = processSystem.GetProcessPosition()
+                    });
+                    string answer = webClient.UploadString(webserverAddress, state);
+                    processSystem.SetNewProcessInput(JsonDocument.Parse(answer).RootElement.GetProperty("input").GetInt32());
                 }
                 catch (Exception)
                 {

@@ -95,6 +95,7 @@ namespace ProcessSimulation_WpfApplication
             this.WebServerAddress.IsEnabled = false;
             this.webserverCom = new WebserviceComunicator(this.processSystem,
                 this.WebServerAddress.Text);
+            this.webserverCom.StartWebServicesynchronizer();
         }
 
         private void ResetProcessButton_Click(object sender, RoutedEventArgs e)

@@ -13,10 +13,7 @@ namespace ProcessSimulation.Tests
         [Fact]
         public void CommandsReachTheProcessSystemAndExitLetsTheNextClientIn()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             MotorProcessSystem system = new MotorProcessSystem();
             new SocketCommunicator(system, "127.0.0.1", port).StartSocketServiceHandler();
 
@@ -43,6 +40,15 @@ namespace ProcessSimulation.Tests
                 writer.WriteLine("getinput");
                 Assert.Equal("-7", reader.ReadLine());
             }
+        }
+
+        internal static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private static TcpClient Connect(int port)
