@@ -15,6 +15,7 @@ namespace ProcessCommunication
         private int port;
         private volatile bool stop = false;
         private Thread socketThread;
+        private TcpListener tcpListener;
 
         public SocketCommunicator(IMotorProcessSystem processSystem, string socketIP, int port)
         {
@@ -27,6 +28,9 @@ namespace ProcessCommunication
         {
             if (socketThread == null)
             {
+                // Listen on the caller's thread, so a port in use fails here and not on the handler thread.
+                tcpListener = new TcpListener(ip, port);
+                tcpListener.Start();
                 socketThread = new Thread(new ThreadStart(SocketServicesHandler));
                 socketThread.IsBackground = true;
                 socketThread.Start();
@@ -35,13 +39,12 @@ namespace ProcessCommunication
 
         private void SocketServicesHandler()
         {
-            TcpListener tcpListener = new TcpListener(ip, port);
-            tcpListener.Start();
             while (!stop)
             {
                 try
                 {
-                    Socket socket = tcpListener.AcceptSocket();
+                    // Disposed even when the client drops or sends a bad command, so it is never left open.
+                    using Socket socket = tcpListener.AcceptSocket();
                     NetworkStream networkStream = new NetworkStream(socket);
                     StreamWriter streamWriter = new StreamWriter(networkStream);
                     StreamReader streamReader = new StreamReader(networkStream);
@@ -78,8 +81,9 @@ namespace ProcessCommunication
                     networkStream.Close();
                     socket.Close();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Console.WriteLine("socket client: " + ex.Message);
                 }
             }
         }

@@ -1,6 +1,7 @@
 using ProcessCommunication;
 using ProcessSimulationInterfaces;
 using ProcessSimulationSystem;
+using System;
 using System.Windows;
 using System.Windows.Media;
 
@@ -81,10 +82,23 @@ namespace ProcessSimulation_WpfApplication
             this.StartSocketButton.IsEnabled = false;
             this.SocketIp.IsEnabled = false;
             this.SocketPort.IsEnabled = false;
-            this.socketCom = new SocketCommunicator(this.processSystem,
-                this.SocketIp.Text,
-                int.Parse(this.SocketPort.Text.Trim()));
-            this.socketCom.StartSocketServiceHandler();
+            try
+            {
+                this.socketCom = new SocketCommunicator(this.processSystem,
+                    this.SocketIp.Text,
+                    int.Parse(this.SocketPort.Text.Trim()));
+                this.socketCom.StartSocketServiceHandler();
+            }
+            catch (Exception ex)
+            {
+                // A bad address or port, or a port in use: say so and offer the channels again.
+                MessageBox.Show(ex.Message);
+                this.PanelProcessGoal.Visibility = System.Windows.Visibility.Visible;
+                this.PanelWebClient.Visibility = System.Windows.Visibility.Visible;
+                this.StartSocketButton.IsEnabled = true;
+                this.SocketIp.IsEnabled = true;
+                this.SocketPort.IsEnabled = true;
+            }
         }
 
         private void StartWebClientButton_Click(object sender, RoutedEventArgs e)

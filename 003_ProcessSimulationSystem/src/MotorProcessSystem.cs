@@ -52,7 +52,7 @@ namespace ProcessSimulationSystem {
         public void SetNewProcessInput(int value) {
             ProcessInputDigital.SetValue(value);
             processInputAnalog.SetValue(AD_DA_Convert.DigitalInput2AnalogPower(ProcessInputDigital.GetValue()));
-            if (ProcessStateChangeEvent !=null) ProcessStateChangeEvent(this);
+            ProcessStateChangeEvent?.Invoke(this);
         }
         public int GetProcessInput() {
             return ProcessInputDigital.GetValue();
@@ -76,7 +76,7 @@ namespace ProcessSimulationSystem {
                 Console.WriteLine("i=" + this.processInputAnalog.GetValue().ToString("F8") + " o=" + this.ProcessOutputAnalog.GetValue().ToString("F8") + " ox=" + this.ProcessxOutputAnalog.GetValue().ToString("F8") + " ");
                 // Events are raised on the simulation thread, so UI listeners must marshal to
                 // their own thread.
-                if (ProcessStateChangeEvent !=null) ProcessStateChangeEvent(this);
+                ProcessStateChangeEvent?.Invoke(this);
                 // Steps are paced by a 4 ms sleep, not by T, so simulated time runs about 25 times
                 // faster than real time.
                 Thread.Sleep(4);

@@ -42,6 +42,32 @@ namespace ProcessSimulation.Tests
             }
         }
 
+        [Fact]
+        public void MalformedSetinputClosesTheConnection()
+        {
+            int port = FreePort();
+            new SocketCommunicator(new MotorProcessSystem(), "127.0.0.1", port).StartSocketServiceHandler();
+
+            using (TcpClient client = Connect(port))
+            {
+                client.ReceiveTimeout = 10000;
+                StreamReader reader = new StreamReader(client.GetStream());
+                StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+                writer.WriteLine("setinput abc");
+                Assert.Null(reader.ReadLine());
+            }
+        }
+
+        [Fact]
+        public void StartingOnAPortInUseThrowsToTheCaller()
+        {
+            TcpListener taken = new TcpListener(IPAddress.Loopback, 0);
+            taken.Start();
+            SocketCommunicator socketCom = new SocketCommunicator(new MotorProcessSystem(), "127.0.0.1", ((IPEndPoint)taken.LocalEndpoint).Port);
+            Assert.Throws<SocketException>(() => socketCom.StartSocketServiceHandler());
+            taken.Stop();
+        }
+
         internal static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
