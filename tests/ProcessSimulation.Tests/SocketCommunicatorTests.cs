@@ -1,7 +1,6 @@
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using ProcessCommunication;
 using ProcessSimulationSystem;
 using Xunit;
@@ -79,13 +78,7 @@ namespace ProcessSimulation.Tests
 
         private static TcpClient Connect(int port)
         {
-            TcpClient client = null;
-            Assert.True(SpinWait.SpinUntil(() =>
-            {
-                try { client = new TcpClient("127.0.0.1", port); return true; }
-                catch (SocketException) { return false; }
-            }, 10000));
-            return client;
+            return new TcpClient("127.0.0.1", port);
         }
     }
 }
