@@ -57,8 +57,7 @@ namespace ProcessCommunication
                         switch (command)
                         {
                             case "setinput":
-                                string setValueString = splittedCommand[1];
-                                int setValue = Int32.Parse(setValueString);
+                                int setValue = Int32.Parse(splittedCommand[1]);
                                 processSystem.SetNewProcessInput(setValue);
                                 streamWriter.WriteLine("ok " + setValue);
                                 streamWriter.Flush();

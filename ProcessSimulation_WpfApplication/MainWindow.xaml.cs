@@ -53,20 +53,17 @@ namespace ProcessSimulation_WpfApplication
 
         private void ButtonSetManualValue_Click(object sender, RoutedEventArgs e)
         {
-            double d = this.ManualProcessInput.Value;
             // The cast truncates toward zero, so a slider value of -3.7 sends -3 and 3.7 sends 3.
-            int x = (int)d;
-            this.processSystem.SetNewProcessInput(x);
+            this.processSystem.SetNewProcessInput((int)this.ManualProcessInput.Value);
         }
 
         private void StartProcessButton_Click(object sender, RoutedEventArgs e)
         {
             // Disabled for good, so the process can be started only once per window.
             this.StartProcessButton.IsEnabled = false;
-            int id = 0;
             // Text that fails to parse leaves id at 0, and the box is rewritten to show the id
             // actually used.
-            int.TryParse(this.SystemId.Text, out id);
+            int.TryParse(this.SystemId.Text, out int id);
             this.processSystem.SystemId = id;
             this.SystemId.Text = id.ToString();
             this.SystemId.IsEnabled = false;
